@@ -106,4 +106,13 @@ public class XrefDumperTests
         Assert.Contains("exited with code 1", Assert.IsType<InvalidOperationException>(error).Message);
         Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "broken.dwg.xrefdump")).Length);
     }
+
+    [Fact]
+    public async Task ACancelledDumpThrowsAndYieldsNoRecord()
+    {
+        var (records, error) = await Dump("site.dwg", "1\ta.dwg\n", cancellationToken: new CancellationToken(true));
+
+        Assert.Empty(records);
+        Assert.IsAssignableFrom<OperationCanceledException>(error);
+    }
 }

@@ -70,7 +70,7 @@ namespace AutoCAD.XrefDumper
                 var cmd = $"\"{options.XrefDumperPath}\" /s \"{quotedPath}\" /manifest /skipFonts" +
                     (options.ExtractInventorDrawings ? " /extractInventorDrawing" : "" );
 
-                await using IAsyncEnumerator<string> enumerator = commandRunner.RunAsync(cmd, cancellationToken).GetAsyncEnumerator();
+                await using IAsyncEnumerator<string> enumerator = commandRunner.RunAsync(cmd, cancellationToken).GetAsyncEnumerator(cancellationToken);
                 // A failure while reading the tool output is held until the loop ends, because C#
                 // does not allow a yield inside a try that has a catch.
                 Exception fatalException = null!;
