@@ -114,5 +114,9 @@ public class XrefDumperTests
 
         Assert.Empty(records);
         Assert.IsAssignableFrom<OperationCanceledException>(error);
+        // The token given to RunAsync alone stops the tool's output too.
+        var runner = new ServiceCollection().AddXrefDumper().BuildServiceProvider().GetRequiredService<IParseCommandOutput>();
+        var lines = runner.RunAsync($"\"{Tool()}\" /s \"{Path.Combine(folder, "site.dwg")}\"", new CancellationToken(true));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(async () => { await foreach (var _ in lines) { } });
     }
 }

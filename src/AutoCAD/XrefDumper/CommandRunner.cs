@@ -61,7 +61,7 @@ internal partial class CommandRunner(ILogger<CommandRunner> logger) : IParseComm
         worker.BeginOutputReadLine();
         worker.BeginErrorReadLine();
 
-        return new Enumerable(worker, outputs);
+        return new Enumerable(worker, outputs, cancellationToken);
     }
 
     private (string FileName, string Arguments, Encoding Encoding) SplitCommand(string command)
@@ -78,23 +78,40 @@ internal partial class CommandRunner(ILogger<CommandRunner> logger) : IParseComm
         Encoding encoding = Encoding.UTF8;
         return (FileName: fileName, Arguments: arguments, Encoding: encoding);
     }
-    class Enumerable(Process worker, BlockingCollection<string> outputs) : IAsyncEnumerable<string>
+    class Enumerable(Process worker, BlockingCollection<string> outputs, CancellationToken runToken) : IAsyncEnumerable<string>
     {
         public async IAsyncEnumerator<string> GetAsyncEnumerator(CancellationToken cancellationToken = default)
         {
-            // The exit wait starts before draining output, and both honour the same token, so
-            // cancellation stops either phase.
-            var exitWaiter = worker.WaitForExitAsync(cancellationToken);
-            foreach (string current in outputs.GetConsumingEnumerable(cancellationToken))
+            // The token given to RunAsync and the enumerator's own both cancel.
+            using var linked = CancellationTokenSource.CreateLinkedTokenSource(runToken, cancellationToken);
+            cancellationToken = linked.Token;
+            try
             {
-                yield return current;
+                // The exit wait starts before draining output, and both honour the same token, so
+                // cancellation stops either phase.
+                var exitWaiter = worker.WaitForExitAsync(cancellationToken);
+                foreach (string current in outputs.GetConsumingEnumerable(cancellationToken))
+                {
+                    yield return current;
+                }
+                await exitWaiter;
+                // A nonzero exit surfaces only after every line has been yielded, so callers may have
+                // processed partial output before the failure.
+                if (worker.ExitCode != 0)
+                {
+                    throw new InvalidOperationException($"Process {worker.Id} exited with code {worker.ExitCode}");
+                }
             }
-            await exitWaiter;
-            // A nonzero exit surfaces only after every line has been yielded, so callers may have
-            // processed partial output before the failure.
-            if (worker.ExitCode != 0)
+            finally
             {
-                throw new InvalidOperationException($"Process {worker.Id} exited with code {worker.ExitCode}");
+                // A tool still running when the consumer stops early or cancels is stopped, and
+                // its output drained, before the process is released.
+                if (!worker.HasExited)
+                {
+                    worker.Kill(true);
+                    worker.WaitForExit();
+                }
+                worker.Dispose();
             }
         }
     }
