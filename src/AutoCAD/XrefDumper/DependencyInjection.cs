@@ -1,5 +1,3 @@
-using AutoCAD.XrefDumper;
-
 using Microsoft.Extensions.DependencyInjection;
 
 namespace AutoCAD.XrefDumper;

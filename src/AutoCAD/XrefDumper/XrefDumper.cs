@@ -1,8 +1,3 @@
-using System.IO.Abstractions;
-using System.Threading;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
-
 namespace AutoCAD.XrefDumper;
 
 /// <summary>
