@@ -75,8 +75,7 @@ internal partial class CommandRunner(ILogger<CommandRunner> logger) : IParseComm
         // " -a".
         string fileName = match.Groups["fileName"].Value.Replace("\"", string.Empty);
         string arguments = match.Groups["args"].Value;
-        Encoding encoding = Encoding.UTF8;
-        return (FileName: fileName, Arguments: arguments, Encoding: encoding);
+        return (FileName: fileName, Arguments: arguments, Encoding: Encoding.UTF8);
     }
     class Enumerable(Process worker, BlockingCollection<string> outputs, CancellationToken runToken) : IAsyncEnumerable<string>
     {

@@ -73,7 +73,7 @@ namespace AutoCAD.XrefDumper
                 await using IAsyncEnumerator<string> enumerator = commandRunner.RunAsync(cmd, cancellationToken).GetAsyncEnumerator(cancellationToken);
                 // A failure while reading the tool output is held until the loop ends, because C#
                 // does not allow a yield inside a try that has a catch.
-                Exception fatalException = null!;
+                Exception? fatalException = null;
                 while (true) {
                     try {
                         if (!await enumerator.MoveNextAsync()) break;
