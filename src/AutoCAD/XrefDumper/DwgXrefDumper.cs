@@ -87,7 +87,7 @@ namespace AutoCAD.XrefDumper
 
                     var res = TryParseXrefInfo(output);
                     if (res is null) {
-                        logger.LogTrace("Ignoring output line {yield}.", output);
+                        logger.LogTrace("Ignoring output line {output}.", output);
                         continue;
                     }
                     yield return res;
