@@ -66,8 +66,8 @@ namespace AutoCAD.XrefDumper
             
             try {
                 // Quotes are stripped so the path cannot close the quoted argument early.
-                var quotedPath = filePath?.Replace("\"", string.Empty);
-                var cmd = $"\"{options.XrefDumperPath}\" /s \"{quotedPath}\" /manifest /skipFonts" +
+                var unquotedPath = filePath?.Replace("\"", string.Empty);
+                var cmd = $"\"{options.XrefDumperPath}\" /s \"{unquotedPath}\" /manifest /skipFonts" +
                     (options.ExtractInventorDrawings ? " /extractInventorDrawing" : "" );
 
                 await using IAsyncEnumerator<string> enumerator = commandRunner.RunAsync(cmd, cancellationToken).GetAsyncEnumerator(cancellationToken);
